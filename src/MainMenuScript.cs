@@ -71,6 +71,7 @@ public class MainMenuScript : MonoBehaviour
         Button[2].interactable = false;
         AlizehText.text = "Dear Brother, would you like to train before we enter the Dunegeon";
         Alizeh.SetActive(true);
+        selected = true;
         ES.SetSelectedGameObject(ButtonGameObject[1]);
     }
     public void SelectedCalida()
@@ -80,6 +81,7 @@ public class MainMenuScript : MonoBehaviour
         Button[2].interactable = false;
         CalidaText.text = "Are you ready to go to the Dunegeon?";
         Calida.SetActive(true);
+        selected = true;
         ES.SetSelectedGameObject(ButtonGameObject[2]);
     }
     public void SelectedKenward()
@@ -89,6 +91,7 @@ public class MainMenuScript : MonoBehaviour
         Button[2].interactable = false;
         KenwardText.text = "Hey! Before we head to the dungeon, let's make sure we're ready";
         Kenward.SetActive(true);
+        selected = true;
         ES.SetSelectedGameObject(ButtonGameObject[3]);
     }
 
