@@ -217,6 +217,8 @@ public class GameTests
         Assert.False(g.GetComponent<Animator>().GetBool("Walk"));
         Engine.Run(1.1f);
         Assert.Equal("Attack", Trigger(g));
+        g.SendMessage("AddForce");
+        Assert.Equal((0, -5), Knock(g));
     }
 
     [Theory]

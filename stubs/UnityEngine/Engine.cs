@@ -76,10 +76,10 @@ namespace UnityEngine
 
         public static GameObject Find(string name) => Engine.objects.FirstOrDefault(o => o.name == name && o.live);
 
-        /// <summary>Calls the named method, private ones included, on each component that has it.</summary>
+        /// <summary>Calls the named method, private ones included, on each script that has it.</summary>
         public void SendMessage(string methodName, object value = null)
         {
-            if (components.ToList().Count(c => Engine.Call(c, methodName, value)) == 0)
+            if (components.OfType<MonoBehaviour>().ToList().Count(c => Engine.Call(c, methodName, value)) == 0)
                 throw new MissingMethodException($"{name} has no method {methodName}");
         }
 
@@ -219,7 +219,7 @@ namespace UnityEngine
             return null;
         }
 
-        internal static bool Call(Component c, string name, object arg = null)
+        internal static bool Call(MonoBehaviour c, string name, object arg = null)
         {
             var m = Method(c.GetType(), name);
             m?.Invoke(c, BindingFlags.DoNotWrapExceptions, null, m.GetParameters().Length == 0 ? null : new[] { arg }, null);
