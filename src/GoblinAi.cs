@@ -379,16 +379,17 @@ public class GoblinAi : MonoBehaviour
         StopCoroutine("AttackDelay");
         GameManager.HitValue += 1;
         HitSfx.Play();
-        // Freeze is skipped when HP is 1 or less so the final hits do not stall the game; the same
-        // check on resume avoids resetting a timeScale this call did not change.
-        if (HP > 1)
+        // Freeze is skipped for the killing blow so it does not stall the game; the resume only
+        // undoes a freeze this call made, even if another hit has changed HP meanwhile.
+        bool freeze = HP > 0;
+        if (freeze)
         {
             Time.timeScale = 0f;
         }
         // Realtime wait is required here, since scaled time would never advance while timeScale is
         // 0.
         yield return new WaitForSecondsRealtime(0.05f);
-        if (HP > 1)
+        if (freeze)
         {
             Time.timeScale = 1f;
         }

@@ -284,8 +284,8 @@ public class SlimeAi : MonoBehaviour
                 air = false;
                 // Landing reuses the AirHit trigger rather than a stand-up animation.
                 anim.SetTrigger("AirHit");
-                // Clears stun, and clears the attack lock only if the player is beyond 2 units,
-                // while attacks start from 4 units.
+                // Clears stun, and clears the attack lock if the player is beyond 2 units; nearer,
+                // the next leap winds up at once.
                 ResetState();
             }
             else
@@ -331,6 +331,10 @@ public class SlimeAi : MonoBehaviour
         {
             isattacking = false;
         }
+        else
+        {
+            Chase();
+        }
     }
 
     void HitForce()
@@ -340,8 +344,8 @@ public class SlimeAi : MonoBehaviour
     }
 
     /// <summary>
-    /// Unlike the goblin, always resets timeScale to 1 afterwards, which also ends a pause another
-    /// script set within the 0.05 s window.
+    /// Like the goblin, resets timeScale to 1 afterwards only if this call froze it. A slime still
+    /// on the ground then gets its state reset, as no landing follows to do it.
     /// </summary>
     IEnumerator Hitstop()
     {
@@ -351,13 +355,21 @@ public class SlimeAi : MonoBehaviour
         StopCoroutine("AttackDelay");
         GameManager.HitValue += 1;
         HitSfx.Play();
-        // No freeze at HP 1 or below, so killing blows skip the hitstop.
-        if (HP > 1)
+        // No freeze at HP 0 or below, so killing blows skip the hitstop.
+        bool freeze = HP > 0;
+        if (freeze)
         {
             Time.timeScale = 0f;
         }
         yield return new WaitForSecondsRealtime(0.05f);
-        Time.timeScale = 1f;
+        if (freeze)
+        {
+            Time.timeScale = 1f;
+        }
+        if (air == false)
+        {
+            ResetState();
+        }
     }
 
     IEnumerator BounceOff()

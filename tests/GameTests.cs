@@ -240,7 +240,7 @@ public class GameTests
     }
 
     [Fact]
-    public void Slime_ChasesLeapsAndAttacksAgainOnlyIfLandingFar()
+    public void Slime_ChasesLeapsAndWindsUpAgainAfterLandingOrAGroundHit()
     {
         var s = Spawn(1, 6);
         Engine.Run(1);
@@ -253,12 +253,13 @@ public class GameTests
 
         Scenes.Touch(s, "Ground");
         Assert.Equal("AirHit", Trigger(s));
-        Engine.Run(3.1f);
-        Assert.Equal("Attack", Trigger(s));
+        Engine.Run(1);
+        Scenes.Touch(s, "L");
+        After(3.05f, () => Trigger(s) == "Attack");
         s.transform.position = new Vector3(0, 0, 1);
         Scenes.Touch(s, "Ground");
         Engine.Run(3.1f);
-        Assert.Equal("AirHit", Trigger(s));
+        Assert.Equal("Attack", Trigger(s));
     }
 
     [Fact]
@@ -309,14 +310,14 @@ public class GameTests
     }
 
     [Theory]
-    [InlineData(0, 0.5f)]
-    [InlineData(1, 1f)]
-    public void Hitstop_CostsOneHpAndHitAndFreezesOnlyAbove1Hp(int prefab, float timeScaleAfterLastHit)
+    [InlineData(0)]
+    [InlineData(1)]
+    public void Hitstop_CostsOneHpAndHitAndFreezesUnlessItKills(int prefab)
     {
         var e = Spawn(prefab, 10);
-        Ai(e).HP = 3;
+        Ai(e).HP = 2;
         Scenes.Touch(e, "L");
-        Assert.Equal(2, Ai(e).HP);
+        Assert.Equal(1, Ai(e).HP);
         Assert.Equal(1, GameManager.HitValue);
         Assert.Equal(0, Time.timeScale);
         Engine.Run(0.1f);
@@ -325,7 +326,14 @@ public class GameTests
         Scenes.Touch(e, "L");
         Assert.Equal(0.5f, Time.timeScale);
         Engine.Run(0.1f);
-        Assert.Equal(timeScaleAfterLastHit, Time.timeScale);
+        Assert.Equal(0.5f, Time.timeScale);
+
+        e = Spawn(prefab, 10);
+        Ai(e).HP = 2;
+        Scenes.Touch(e, "L");
+        Scenes.Touch(e, "L");
+        Engine.Run(0.1f);
+        Assert.Equal(1, Time.timeScale);
     }
 
     [Theory]
