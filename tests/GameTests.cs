@@ -253,6 +253,9 @@ public class GameTests
 
         Scenes.Touch(s, "Ground");
         Assert.Equal("AirHit", Trigger(s));
+        Engine.Run(3.1f);
+        Assert.Equal("Attack", Trigger(s));
+        Scenes.Touch(s, "Ground");
         Engine.Run(1);
         Scenes.Touch(s, "L");
         After(3.05f, () => Trigger(s) == "Attack");
