@@ -9,7 +9,7 @@ public class LoadMainMenu : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        StartCoroutine("LoadDung");
+        StartCoroutine("LoadMenu");
     }
 
     // Update is called once per frame
@@ -18,7 +18,7 @@ public class LoadMainMenu : MonoBehaviour
 
     }
 
-    IEnumerator LoadDung()
+    IEnumerator LoadMenu()
     {
         // Grants 10000 coins and saves the wallet immediately, so the reward survives even if the
         // scene change never happens.
